@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class TotalTimePlayedManager : MonoBehaviour
+{
+    public static float totalTimePlayed;
+    
+    void Start()
+    {
+        // The saved total is the starting point; 0 when nothing is stored yet.
+        totalTimePlayed = PlayerPrefs.GetFloat("TotalTimePlayed", 0f);
+    }
+
+}
