@@ -3,7 +3,8 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Fills in the pause screen card from the player's active weapon stats and affixes.
+/// Fills in a weapon card from the stats and affixes of the player's active weapon, or of the weapon
+/// being switched to where the scene sets showSwitchingWeapon.
 /// </summary>
 public class PauseMenuCardsUpdater : MonoBehaviour
 {
@@ -13,6 +14,7 @@ public class PauseMenuCardsUpdater : MonoBehaviour
     [SerializeField] private TextMeshProUGUI criticalHitChanceText;
     [SerializeField] private TextMeshProUGUI affixText;
     [SerializeField] private PlayerMovement playerMovement;
+    [SerializeField] private bool showSwitchingWeapon;
     
     private GameObject weaponIcon;
 
@@ -23,7 +25,7 @@ public class PauseMenuCardsUpdater : MonoBehaviour
    
     public void UpdateCard()
     {
-        weaponObject = playerMovement.activeWeapon;
+        weaponObject = showSwitchingWeapon ? playerMovement.switchingWeapon : playerMovement.activeWeapon;
         
         // The previous icon is destroyed first so repeated pauses do not stack icons.
         if (weaponIcon != null)
@@ -34,7 +36,7 @@ public class PauseMenuCardsUpdater : MonoBehaviour
         // With no active weapon the old texts stay as they were; only the icon is cleared.
         if (weaponObject != null)
         {
-            weaponInformation = playerMovement.activeWeaponInformation;
+            weaponInformation = showSwitchingWeapon ? weaponObject.GetComponentInChildren<CardName>() : playerMovement.activeWeaponInformation;
 
             weaponIcon = Instantiate(weaponInformation.cardSprite, new Vector3(0, 30f, 0), Quaternion.identity);
             

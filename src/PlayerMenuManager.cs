@@ -196,12 +196,13 @@ public class PlayerMenuManager : MonoBehaviour
         }
         else if (optionsOpen)
         {
-            // Escape from options closes both options and pause and resumes time, without the
-            // music fade that ExitPauseMenu does.
+            // Escape from options closes both options and pause and resumes time, fading back to the
+            // game music as ExitPauseMenu does.
             isPaused = !isPaused;
             pauseOpen = isPaused;
             optionsOpen = !optionsOpen;
             optionsMenu.SetActive(false);
+            MusicManager.FadeToGameMusic();
             Time.timeScale = 1f;
         }
         else if (cardsOpen)
@@ -334,8 +335,8 @@ public class PlayerMenuManager : MonoBehaviour
 
     public void UpdateCards()
     {
-        GetCardUpdater<WeaponCardsUpdater>(cardsMenu.transform, "ActiveWeaponCardOutline").UpdateCard();
-        GetCardUpdater<WeaponCardsUpdater>(cardsMenu.transform, "OtherCardOutline").UpdateCard();
+        GetCardUpdater<PauseMenuCardsUpdater>(cardsMenu.transform, "ActiveWeaponCardOutline").UpdateCard();
+        GetCardUpdater<PauseMenuCardsUpdater>(cardsMenu.transform, "OtherCardOutline").UpdateCard();
 
 
         switchingWeaponStats = playerMovement.switchingWeapon.GetComponent<WeaponStatsGenerator>();
@@ -386,6 +387,7 @@ public class PlayerMenuManager : MonoBehaviour
 
     private void NotEnoughMoney(GameObject poorText)
     {
+        MusicManager.PlaySFX(poor, 1f, 1f);
         poorText.SetActive(true);
         poorText.GetComponent<PoorCoroutines>().NotEnoughMoney();
     }

@@ -10,4 +10,11 @@ public class TotalTimePlayedManager : MonoBehaviour
         totalTimePlayed = PlayerPrefs.GetFloat("TotalTimePlayed", 0f);
     }
 
+    void Update()
+    {
+        // Play time is added to the saved total, which PlayerPrefs writes on quit.
+        totalTimePlayed += Time.deltaTime;
+        PlayerPrefs.SetFloat("TotalTimePlayed", totalTimePlayed);
+    }
+
 }

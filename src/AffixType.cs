@@ -1,0 +1,13 @@
+public enum AffixType
+{
+    BaseDamageBoost,
+    DamageVsEffect,
+    ApplyEffect,
+    OnKillSpeedBoost,
+    CritialHitChance,
+    BelowHalfHealthBoost,
+    EvadeAttack,
+    EmpowerAttack,
+    ChainLightning,
+    LifeSteal
+}

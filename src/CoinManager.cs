@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CoinManager : MonoBehaviour
+{
+    public static int coins;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GhostWarning : MonoBehaviour
+{
+    public static bool playingGhostWarningAnimation;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HealthPotionScale : MonoBehaviour
+{
+    public bool isShopPotion;
+    public int purchaseCount;
+}
