@@ -12,6 +12,9 @@ using UnityEngine.UI;
 public partial class GameHost
 {
     private readonly AudioMixer mixer = new AudioMixer { name = "MainMixer" };
+
+    /// <summary>The mixer asset that both scenes share.</summary>
+    public AudioMixer Mixer => mixer;
     private readonly AudioMixerGroup sfxGroup = new AudioMixerGroup { name = "SFX" };
 
     private static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
@@ -64,15 +67,22 @@ public partial class GameHost
     {
         GameObject options = Make("OptionsMenu", parent, false);
         Make("BackButton", options.transform);
-        Slider Volume(string name) => Add<Slider>(Make(name, options.transform), "minValue", -80f, "maxValue", 0f, "current", -10f);
-        Toggle Switch(string name) => Add<Toggle>(Make(name, options.transform));
-        SettingSaver saver = Add<SettingSaver>(parent.gameObject, "audioMixer", mixer, "musicSlider", Volume("MusicSlider"), "SFXSlider", Volume("SFXSlider"),
-            "turningToggle", Switch("TurningToggle"), "rotateToggle", Switch("RotateToggle"), "mouseToggle", Switch("MouseToggle"));
-        options.transform.Find("MusicSlider").GetComponent<Slider>().onValueChanged.AddListener(v => saver.SetMusicVolume());
-        options.transform.Find("SFXSlider").GetComponent<Slider>().onValueChanged.AddListener(v => saver.SetSFXVolume());
-        options.transform.Find("TurningToggle").GetComponent<Toggle>().onValueChanged.AddListener(v => saver.ChangeTurningToggle());
-        options.transform.Find("RotateToggle").GetComponent<Toggle>().onValueChanged.AddListener(v => saver.ChangeRotateToggle());
-        options.transform.Find("MouseToggle").GetComponent<Toggle>().onValueChanged.AddListener(v => saver.ChangeMouseToggle());
+        SettingSaver saver = parent.gameObject.AddComponent<SettingSaver>();
+        Slider Volume(string name, System.Action changed)
+        {
+            Slider slider = Add<Slider>(Make(name, options.transform), "minValue", -80f, "maxValue", 0f, "current", -10f);
+            slider.onValueChanged.AddListener(v => changed());
+            return slider;
+        }
+        Toggle Switch(string name, System.Action changed)
+        {
+            Toggle toggle = Add<Toggle>(Make(name, options.transform));
+            toggle.onValueChanged.AddListener(v => changed());
+            return toggle;
+        }
+        Set(saver, "audioMixer", mixer, "musicSlider", Volume("MusicSlider", saver.SetMusicVolume), "SFXSlider", Volume("SFXSlider", saver.SetSFXVolume),
+            "turningToggle", Switch("TurningToggle", saver.ChangeTurningToggle), "rotateToggle", Switch("RotateToggle", saver.ChangeRotateToggle),
+            "mouseToggle", Switch("MouseToggle", saver.ChangeMouseToggle));
         return options;
     }
 

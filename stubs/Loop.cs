@@ -449,7 +449,7 @@ namespace UnityEngine
         // boxes of active objects gets OnTriggerStay2D on both sides.
         private static void Physics()
         {
-            List<GameObject> live = Live().ToList();
+            IEnumerable<GameObject> live = Live();
             foreach (Rigidbody2D body in live.SelectMany(g => g.components.OfType<Rigidbody2D>()))
             {
                 body.Step(Time.fixedDeltaTime);

@@ -92,11 +92,9 @@ public abstract class GameTest : IDisposable
 
     protected static Vector3 Position => Player.transform.position;
 
-    protected static float Mixer(string name)
+    protected float Mixer(string name)
     {
-        var mixer = (UnityEngine.Audio.AudioMixer)typeof(MusicManager).GetField("audioMixer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(Get<MusicManager>("MusicManager"));
-        mixer.GetFloat(name, out float value);
+        game.Mixer.GetFloat(name, out float value);
         return value;
     }
 }
