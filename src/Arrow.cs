@@ -52,11 +52,11 @@ public class Arrow : MonoBehaviour
             weaponDamage.empowered = false;
         }
 
-        // Once this arrow has used its empowered state, the bow's state is cleared as well.
+        // Once this arrow has used its empowered state, the bow's state is cleared as well, once.
         if (!weaponDamage.empowered && empowered)
         {
             bowDamage.empowered = false;
-            
+            empowered = false;
         }
         
         transform.position += speed * Time.deltaTime * direction;

@@ -183,14 +183,14 @@ public class MusicManager : MonoBehaviour
         // Has to be read before the clip changes, or the lobby clip's position would be stored in
         // its place.
         savedGameMusicTime = musicSource.time;
-        
-        musicSource.clip = lobby;
-        musicSource.loop = true;
+        playingGameMusic = false;
 
-        // Mixer values are in decibels, and -80 dB acts as silence. The clip swap stays inaudible
-        // until Play restarts it at the low point.
+        // Mixer values are in decibels, and -80 dB acts as silence. A new clip stops the source,
+        // so the swap waits until the old track has faded out.
         yield return FadeVolume(PlayerPrefs.GetFloat("MusicVolume"), -80f, 0.5f);
 
+        musicSource.clip = lobby;
+        musicSource.loop = true;
         musicSource.Play();
 
         yield return FadeVolume(-80f, PlayerPrefs.GetFloat("MusicVolume"), 1.5f);
@@ -198,12 +198,13 @@ public class MusicManager : MonoBehaviour
 
     private IEnumerator FadeToGameCoroutine()
     {
-        musicSource.clip = game;
-        musicSource.time = savedGameMusicTime;
-        musicSource.loop = true;
+        playingGameMusic = true;
 
         yield return FadeVolume(PlayerPrefs.GetFloat("MusicVolume"), -80f, 0.5f);
 
+        musicSource.clip = game;
+        musicSource.time = savedGameMusicTime;
+        musicSource.loop = true;
         musicSource.Play();
 
         yield return FadeVolume(-80f, PlayerPrefs.GetFloat("MusicVolume"), 1.5f);

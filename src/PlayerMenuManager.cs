@@ -114,7 +114,7 @@ public class PlayerMenuManager : MonoBehaviour
     /// </summary>
     private void ControllerBack(InputAction.CallbackContext context)
     {
-        if (!isPaused)
+        if (!isPaused || mapOpen)
         {
             return;
         }

@@ -109,9 +109,10 @@ public class PlayerMovement : MonoBehaviour
         interact?.Disable();
         look?.Disable();
         dodge?.Disable();
-        // Unsubscribe only if OnEnable ran; interact.started is never removed.
+        // Unsubscribe only if OnEnable ran.
         if (dodge != null)
         {
+            interact.started -= Interact;
             dodge.performed -= CheckDodgeValidity;
         }
     }

@@ -53,6 +53,9 @@ public class JobTests : GameTest
         Assert.NotNull(Find("TempAudio"));
         Do("wait 1.1");
         Assert.Null(Find("TempAudio"));
+        Do("press Escape", "wait 2");
+        MusicManager.SwitchToMusic("Game");
+        Assert.Equal(("Game", true), (music.clip.name, music.isPlaying));
     }
 
     [Fact]
@@ -184,6 +187,9 @@ public class JobTests : GameTest
         TakeSword();
         WeaponStatsGenerator sword = Get<WeaponStatsGenerator>("Sword");
         CoinManager.coins = 100000;
+        GameObject player = Player;
+        player.SetActive(false);
+        player.SetActive(true);
         Walk(-1, 1);
         Interact();
         int qualityPrice = sword.qualityPrice;
@@ -270,7 +276,14 @@ public class JobTests : GameTest
         float full = damage.Damage;
         Assert.Equal(90f, arrow.transform.rotation.eulerAngles.z, 3);
         Assert.True(damage.empowered);
-        Do("wait 0.3");
+        WeaponDamage bow = Get<WeaponDamage>("BowWeapon");
+        damage.empowered = false;
+        Do("wait 0.05");
+        Assert.False(bow.empowered);
+        bow.empowered = true;
+        Do("wait 0.05");
+        Assert.True(bow.empowered);
+        Do("wait 0.2");
         Assert.InRange(damage.Damage / full, 0.5f, 0.65f);
         Do("wait 0.5");
         Assert.Equal(0.15f, damage.Damage / full, 3);
