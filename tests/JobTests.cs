@@ -269,14 +269,14 @@ public class JobTests : GameTest
         Walk(-1, 0);
         Interact();
         Interact();
-        Get<WeaponDamage>("BowWeapon").empowered = true;
+        WeaponDamage bow = Get<WeaponDamage>("BowWeapon");
+        bow.empowered = true;
         Do("look 0 1", "wait 0.05", "click BowWeapon Attack", "wait 0.05");
         GameObject arrow = Find("Arrow(Clone)");
         WeaponDamage damage = arrow.GetComponent<WeaponDamage>();
         float full = damage.Damage;
         Assert.Equal(90f, arrow.transform.rotation.eulerAngles.z, 3);
         Assert.True(damage.empowered);
-        WeaponDamage bow = Get<WeaponDamage>("BowWeapon");
         damage.empowered = false;
         Do("wait 0.05");
         Assert.False(bow.empowered);
