@@ -19,12 +19,12 @@ public class Arrow : MonoBehaviour
     [SerializeField] private float speed;
     private Vector3 direction;
 
-    public void Initialize(BowAnimator BowAnimator, WeaponStatsGenerator weaponStatsGenerator)
+    public void Initialize(BowAnimator bow, WeaponStatsGenerator weaponStatsGenerator)
     {
         weaponDamage.weaponStatsGenerator = weaponStatsGenerator;
         weaponDamage.Initialize();
         
-        bowAnimator = BowAnimator;
+        bowAnimator = bow;
         bowDamage = bowAnimator.GetComponent<WeaponDamage>();
         
         direction = bowAnimator.direction.normalized;
