@@ -122,7 +122,7 @@ public class PauseMenuCardsUpdater : MonoBehaviour
             ? $"<color=#FFC323>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#FFC323>enemies</color>" 
             : $"<color=#86D98C>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#86D98C>enemies</color>";
 
-        string description = affix.type switch
+        return affix.type switch
         {
             AffixType.BaseDamageBoost => GetBaseDamageColor(affix.value),
             AffixType.DamageVsEffect => GetDamageEffectColor(affix.value),
@@ -136,6 +136,5 @@ public class PauseMenuCardsUpdater : MonoBehaviour
             AffixType.LifeSteal => $"<color=#FFC323>Restores {affix.value}%</color> <color=#FF7DC6>health</color> <color=#FFC323>on hit</color>",
             _ => "Unknown affix"
         };
-        return description;
     }
 }
